@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OPC3.Tests
+{
+    /// <summary>Runs test bodies one after another on a single UI thread.</summary>
+    static class Ui
+    {
+        static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            Thread thread = new Thread(() => { foreach (Action action in Work.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                Work.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>Processes window messages until the condition holds or the time is up.</summary>
+        public static bool Pump(Func<bool> until, int milliseconds = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!until())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds) return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        /// <summary>Answers the next modal box that opens, from inside its own message loop.</summary>
+        public static void Answer(Func<Form, bool> isBox, Action<Form> answer)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(isBox);
+                if (box == null) return;
+                timer.Stop();
+                timer.Dispose();
+                answer(box);
+            };
+            timer.Start();
+        }
+
+        public static void AnswerMessageBox(DialogResult result)
+        {
+            Answer(f => f.GetType().Name == "MessageBoxForm", box => box.DialogResult = result);
+        }
+    }
+
+    static class Reflect
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static T Get<T>(this object target, string name)
+        {
+            FieldInfo field = target.GetType().GetField(name, Members);
+            return (T)(field != null ? field.GetValue(target) : target.GetType().GetProperty(name, Members).GetValue(target));
+        }
+
+        public static void Set(this object target, string name, object value)
+        {
+            target.GetType().GetField(name, Members).SetValue(target, value);
+        }
+
+        public static object Call(this object target, string name, params object[] args)
+        {
+            try { return target.GetType().GetMethod(name, Members).Invoke(target, args); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+        }
+    }
+
+    /// <summary>The program's main form, shown, with the USB-ISS stand-in on COM7 when asked for.</summary>
+    sealed class Session : IDisposable
+    {
+        public const string Port = "COM7";
+        public readonly OPCMainForm Form;
+        public readonly List<string> DeviceLog = new List<string>();
+        readonly Process standIn;
+
+        public Session(string standInOptions = null)
+        {
+            if (standInOptions != null)
+            {
+                standIn = Process.Start(new ProcessStartInfo("mono", "UsbIssStandIn.exe 7 " + standInOptions)
+                {
+                    UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+                    WorkingDirectory = Environment.CurrentDirectory
+                });
+                standIn.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (DeviceLog) DeviceLog.Add(e.Data); };
+                standIn.BeginOutputReadLine();
+                Ui.Pump(() => { lock (DeviceLog) return DeviceLog.Count > 0; }, 10000);
+            }
+            Form = new OPCMainForm();
+            Form.Show();
+            Ui.Pump(() => Form.IsHandleCreated && Form.Visible);
+            Application.DoEvents();
+        }
+
+        public TextBox Log { get { return Form.Get<TextBox>("textBox1"); } }
+        public string Connection { get { return Form.Get<Label>("label_Connected").Text; } }
+
+        public bool DeviceSaid(string text)
+        {
+            lock (DeviceLog) return DeviceLog.Any(line => line.Contains(text));
+        }
+
+        /// <summary>Opens the port list and chooses a port in it, as a user does.</summary>
+        public void Choose(string port)
+        {
+            ComboBox ports = Form.Get<ComboBox>("comboBox_USBISS");
+            Form.Call("comboBox_USBISS_DropDown", ports, EventArgs.Empty);
+            ports.SelectedItem = port;
+            Form.Call("comboBox_USBISS_SelectionChangeCommitted", ports, EventArgs.Empty);
+        }
+
+        public void Dispose()
+        {
+            Form.Get<System.Windows.Forms.Timer>("timer_PICGetHist").Stop();
+            Form.Dispose();
+            if (standIn != null)
+            {
+                standIn.StandardInput.Close();
+                standIn.WaitForExit(5000);
+            }
+        }
+    }
+}
