@@ -2,6 +2,7 @@
 // the byte layouts OPC3 reads and writes. Not the real firmware: counts are made up from a
 // fixed size distribution, and the PM values are worked out from them and the kept configuration.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -173,13 +174,14 @@ namespace UsbIssStandIn
             MemoryStream stream = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(stream);
             double[] massPerBin = new double[16];
+            ushort[] counts = new ushort[16];
             for (int i = 0; i < 16; i++)
             {
-                ushort counts = on ? (ushort)Math.Min(65535, 40 * Math.Exp(-0.35 * i) * period * (0.7 + 0.6 * random.NextDouble())) : (ushort)0;
+                counts[i] = on ? (ushort)Math.Min(65535, 40 * Math.Exp(-0.35 * i) * period * (0.7 + 0.6 * random.NextDouble())) : (ushort)0;
                 double diameter = (binBoundsUm[i] + binBoundsUm[i + 1]) / 2;
                 // per ml × µm³ × weighting × 1.65 g/cm³ gives µg/m³
-                massPerBin[i] = counts / Math.Max(period, 1e-6) / flowRate * Math.PI / 6 * Math.Pow(diameter, 3) * binWeightings[i] * 1.65;
-                writer.Write(counts);
+                massPerBin[i] = counts[i] / Math.Max(period, 1e-6) / flowRate * Math.PI / 6 * Math.Pow(diameter, 3) * binWeightings[i] * 1.65;
+                writer.Write(counts[i]);
             }
             for (int i = 0; i < 4; i++) writer.Write(on ? (byte)random.Next(20, 40) : (byte)0);
             writer.Write(flowRate);
@@ -195,6 +197,7 @@ namespace UsbIssStandIn
             if (newPeriod)
             {
                 lastHistogram = now;
+                Console.WriteLine("histogram " + string.Join(" ", counts) + " period " + period.ToString("R", CultureInfo.InvariantCulture));
                 if (++histogramCount == badHistogram)
                     crc ^= 0xFFFF;
             }

@@ -136,15 +136,44 @@ namespace OPC3.Tests
             Form.Call("comboBox_USBISS_SelectionChangeCommitted", ports, EventArgs.Empty);
         }
 
+        public int Histograms
+        {
+            get { lock (DeviceLog) return DeviceLog.Count(line => line.StartsWith("histogram")); }
+        }
+
+        public T Control<T>(string name)
+        {
+            return Form.Get<T>(name);
+        }
+
+        /// <summary>Connects, shortens the settling period, sets the interval box and clicks Start
+        /// sampling, answering its question.</summary>
+        public void StartSampling(DialogResult answer, string interval = "250")
+        {
+            Choose(Port);
+            Form.Set("SettlingPeriod", (ushort)100);
+            Control<TextBox>("textBox_Repeat").Text = interval;
+            Ui.AnswerMessageBox(answer);
+            Control<Button>("button_StartSampling").PerformClick();
+        }
+
+        public bool Sampling
+        {
+            get { return Control<System.Windows.Forms.Timer>("timer_PICGetHist").Enabled; }
+        }
+
+        public void StopStandIn()
+        {
+            standIn.StandardInput.Close();
+            standIn.WaitForExit(5000);
+        }
+
         public void Dispose()
         {
-            Form.Get<System.Windows.Forms.Timer>("timer_PICGetHist").Stop();
+            Control<System.Windows.Forms.Timer>("timer_PICGetHist").Stop();
             Form.Dispose();
-            if (standIn != null)
-            {
-                standIn.StandardInput.Close();
-                standIn.WaitForExit(5000);
-            }
+            if (standIn != null && !standIn.HasExited)
+                StopStandIn();
         }
     }
 }
