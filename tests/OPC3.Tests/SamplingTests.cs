@@ -141,6 +141,68 @@ namespace OPC3.Tests
             File.Delete(file);
         }
 
+        [Fact]
+        public void TheRollingMeanCoversShortPeriodOverIntervalReadings()
+        {
+            Ui.Run(() =>
+            {
+                using (Session session = new Session(""))
+                {
+                    session.Form.Set("ShortPeriod", TimeSpan.FromMilliseconds(750));
+                    session.StartSampling(DialogResult.No);
+                    Assert.True(Ui.Pump(() => session.Histograms >= 7));
+                    session.Control<Button>("button_StartSampling").PerformClick();
+                    var pmA = session.Form.Get<System.Collections.Generic.List<double>>("PM_A_history");
+                    Assert.Equal(3, pmA.Count);
+                    Assert.Equal(3, session.Form.Get<int>("NumOfHistShort"));
+                    Assert.Contains("RollMean_PM1 = " + pmA.Average().ToString("F2") + Environment.NewLine, session.Log.Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheHistoryKeepsLongPeriodAndItsAxisSpansShortPeriodOrRunsPastTheNewestPoint()
+        {
+            Ui.Run(() =>
+            {
+                using (Session session = new Session(""))
+                {
+                    session.Form.Set("LongPeriod", TimeSpan.FromMilliseconds(800));
+                    session.Form.Set("ShortPeriod", TimeSpan.FromSeconds(2));
+                    session.Form.Set("Graph2UpdateInterval", TimeSpan.Zero);
+                    session.StartSampling(DialogResult.No);
+                    Assert.True(Ui.Pump(() => session.Histograms >= 8));
+                    Chart history = session.Control<Chart>("chart2");
+                    Axis x = history.ChartAreas[0].AxisX;
+                    double first = history.Series[0].Points.First().XValue, last = history.Series[0].Points.Last().XValue;
+                    Assert.InRange(last - first, 0, TimeSpan.FromMilliseconds(800).TotalDays);
+                    Assert.InRange(history.Series[0].Points.Count, 2, 5);
+                    Assert.All(history.Series, series => Assert.Equal(history.Series[0].Points.Count, series.Points.Count));
+                    Assert.Equal(first, x.Minimum);
+                    Assert.Equal(first + TimeSpan.FromSeconds(2).TotalDays, x.Maximum, 9);
+
+                    session.Form.Set("ShortPeriod", TimeSpan.FromMilliseconds(300));
+                    int read = session.Histograms;
+                    Assert.True(Ui.Pump(() => session.Histograms >= read + 2));
+                    last = history.Series[0].Points.Last().XValue;
+                    Assert.Equal(last + TimeSpan.FromMinutes(5).TotalDays, x.Maximum, 9);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheChecksumIsTheModbusCrc()
+        {
+            Ui.Run(() =>
+            {
+                using (Session session = new Session())
+                {
+                    byte[] check = System.Text.Encoding.ASCII.GetBytes("123456789");
+                    Assert.Equal((ushort)0x4B37, session.Form.Call("Get_MODBUS_CRC", check, (byte)9));
+                }
+            });
+        }
+
         static System.Collections.Generic.IEnumerable<Control> Descendants(Control parent)
         {
             foreach (Control child in parent.Controls)

@@ -162,6 +162,24 @@ namespace OPC3.Tests
             get { return Control<System.Windows.Forms.Timer>("timer_PICGetHist").Enabled; }
         }
 
+        /// <summary>Holds the keys down on the X display (xdotool) while the action runs.</summary>
+        public void WithKeysHeld(string keys, Keys modifiers, Action action)
+        {
+            Form.Activate();
+            Ui.Pump(() => Form.Focused || Form.ContainsFocus, 1000);
+            Process.Start("xdotool", "keydown " + keys).WaitForExit();
+            try
+            {
+                Assert.True(Ui.Pump(() => System.Windows.Forms.Control.ModifierKeys == modifiers, 3000), "keys not held: " + keys);
+                action();
+            }
+            finally
+            {
+                Process.Start("xdotool", "keyup " + keys).WaitForExit();
+                Ui.Pump(() => System.Windows.Forms.Control.ModifierKeys == Keys.None, 3000);
+            }
+        }
+
         public void StopStandIn()
         {
             standIn.StandardInput.Close();
