@@ -185,7 +185,7 @@ namespace UsbIssStandIn
             }
             for (int i = 0; i < 4; i++) writer.Write(on ? (byte)random.Next(20, 40) : (byte)0);
             writer.Write(flowRate);
-            writer.Write((ushort)((67.5 + random.NextDouble()) / 175 * 65535)); // about 22.5 °C
+            writer.Write((ushort)((67.2 + 0.5 * random.NextDouble()) / 175 * 65535)); // 22.2 to 22.7 °C
             writer.Write((ushort)((45 + random.NextDouble()) / 100 * 65535)); // about 45 %RH
             writer.Write(period);
             writer.Write(on ? (byte)random.Next(0, 4) : (byte)0);

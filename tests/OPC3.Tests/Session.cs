@@ -49,6 +49,9 @@ namespace OPC3.Tests
             return true;
         }
 
+        static readonly List<System.Windows.Forms.Timer> Answers = new List<System.Windows.Forms.Timer>();
+        public static int Answered;
+
         /// <summary>Answers the next modal box that opens, from inside its own message loop.</summary>
         public static void Answer(Func<Form, bool> isBox, Action<Form> answer)
         {
@@ -58,10 +61,20 @@ namespace OPC3.Tests
                 Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(isBox);
                 if (box == null) return;
                 timer.Stop();
-                timer.Dispose();
+                Answers.Remove(timer);
+                Answered++;
                 answer(box);
             };
+            Answers.Add(timer);
             timer.Start();
+        }
+
+        /// <summary>Drops the answers that no box came for.</summary>
+        public static void ForgetAnswers()
+        {
+            foreach (System.Windows.Forms.Timer timer in Answers) timer.Stop();
+            Answers.Clear();
+            Answered = 0;
         }
 
         public static void AnswerMessageBox(DialogResult result)
@@ -162,11 +175,18 @@ namespace OPC3.Tests
             get { return Control<System.Windows.Forms.Timer>("timer_PICGetHist").Enabled; }
         }
 
+        /// <summary>Gives the form the X input focus and clicks the chart, as the program asks for keys.</summary>
+        void FocusWindow()
+        {
+            Process.Start("xdotool", "windowfocus " + Form.Handle).WaitForExit();
+            Form.Call("chart1_Click", Control<Control>("chart1"), EventArgs.Empty);
+            Ui.Pump(() => Form.ContainsFocus, 1000);
+        }
+
         /// <summary>Holds the keys down on the X display (xdotool) while the action runs.</summary>
         public void WithKeysHeld(string keys, Keys modifiers, Action action)
         {
-            Form.Activate();
-            Ui.Pump(() => Form.Focused || Form.ContainsFocus, 1000);
+            FocusWindow();
             Process.Start("xdotool", "keydown " + keys).WaitForExit();
             try
             {
@@ -180,6 +200,20 @@ namespace OPC3.Tests
             }
         }
 
+        /// <summary>Types the keys on the X display (xdotool) and waits for what they do.</summary>
+        public void Press(string keys, Func<bool> until)
+        {
+            FocusWindow();
+            Process.Start("xdotool", "key " + keys).WaitForExit();
+            Assert.True(Ui.Pump(until), "nothing came of " + keys);
+        }
+
+        public void ReadWithCtrlR()
+        {
+            Log.Clear();
+            Press("ctrl+r", () => Log.Text.Contains("PM values (A, B, C) (um)"));
+        }
+
         public void StopStandIn()
         {
             standIn.StandardInput.Close();
@@ -188,6 +222,7 @@ namespace OPC3.Tests
 
         public void Dispose()
         {
+            Ui.ForgetAnswers();
             Control<System.Windows.Forms.Timer>("timer_PICGetHist").Stop();
             Form.Dispose();
             if (standIn != null && !standIn.HasExited)

@@ -14,7 +14,7 @@ namespace OPC3.Tests
             {
                 using (Session session = new Session())
                 {
-                    Assert.Equal("OPC " + new Properties.Settings().ProgTitle, session.Form.Text);
+                    Assert.Equal("OPC R1", session.Form.Text);
                     ComboBox ports = session.Form.Get<ComboBox>("comboBox_USBISS");
                     Assert.True(ports.Visible);
                     session.Form.Call("comboBox_USBISS_DropDown", ports, EventArgs.Empty);
