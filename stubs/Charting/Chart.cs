@@ -10,12 +10,12 @@ using System.Linq;
 
 namespace System.Windows.Forms.DataVisualization.Charting
 {
-    public enum ChartDashStyle { NotSet, Dash, DashDot, DashDotDot, Dot, Solid }
-    public enum GridTickTypes { None, TickMark, Gridline, All }
-    public enum ChartValueType { Auto, Double, Single, Int32, Int64, UInt32, UInt64, String, Int16, UInt16, DateTime, Date, Time, DateTimeOffset }
-    public enum SeriesChartType { Point, FastPoint, Bubble, Line, Spline, StepLine, FastLine, Bar, StackedBar, StackedBar100, Column }
-    public enum LegendItemOrder { Auto, ReversedSeriesOrder, SameAsSeriesOrder }
-    public enum LegendStyle { Column, Row, Table }
+    public enum ChartDashStyle { NotSet, Solid }
+    public enum GridTickTypes { None, TickMark }
+    public enum ChartValueType { Auto, UInt32, DateTime }
+    public enum SeriesChartType { Column, FastLine }
+    public enum LegendItemOrder { Auto, SameAsSeriesOrder }
+    public enum LegendStyle { Table, Row }
 
     /// <summary>A collection that repaints its chart whenever its content changes.</summary>
     public class ChartCollection<T> : Collection<T>
@@ -23,7 +23,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
         internal Action Changed;
         protected override void InsertItem(int index, T item) { base.InsertItem(index, item); Changed?.Invoke(); }
         protected override void RemoveItem(int index) { base.RemoveItem(index); Changed?.Invoke(); }
-        protected override void SetItem(int index, T item) { base.SetItem(index, item); Changed?.Invoke(); }
         protected override void ClearItems() { base.ClearItems(); Changed?.Invoke(); }
     }
 

@@ -12,109 +12,97 @@ namespace OPC3.Tests
         [Fact]
         public void LaserFanAndLaserValueAreWrittenKeepingTheOtherPowerBit()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    Label laser = session.Control<Label>("label_Laser"), fan = session.Control<Label>("label_Fan");
-                    session.Form.Call("label_Laser_Click", laser, EventArgs.Empty);
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 02")));
-                    Assert.Equal(Color.Red, laser.BackColor);
-                    Assert.Equal(Color.Lime, fan.BackColor);
-                    session.Form.Call("label_Fan_Click", fan, EventArgs.Empty);
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 00")));
-                    session.Form.Call("label_Laser_Click", laser, EventArgs.Empty);
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 01")));
-                    Assert.Equal(Color.Lime, laser.BackColor);
-                    Assert.Equal(Color.Red, fan.BackColor);
-                    session.Control<NumericUpDown>("numericUpDown_Laser").Value = 150;
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x04: 96")));
+                session.Choose(Session.Port);
+                Label laser = session.Control<Label>("label_Laser"), fan = session.Control<Label>("label_Fan");
+                session.Form.Call("label_Laser_Click", laser, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 02")));
+                Assert.Equal(Color.Red, laser.BackColor);
+                Assert.Equal(Color.Lime, fan.BackColor);
+                session.Form.Call("label_Fan_Click", fan, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 00")));
+                session.Form.Call("label_Laser_Click", laser, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 01")));
+                Assert.Equal(Color.Lime, laser.BackColor);
+                Assert.Equal(Color.Red, fan.BackColor);
+                session.Control<NumericUpDown>("numericUpDown_Laser").Value = 150;
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x04: 96")));
 
-                    session.ReadWithCtrlR();
-                    string log = session.Log.Text;
-                    Assert.Contains("Laser digital pot setting\n150\n", log);
-                    Assert.Contains("Peripheral/laser power\nTrue\n", log);
-                    Assert.Contains("Fan power\nFalse\n", log);
-                }
+                session.ReadWithCtrlR();
+                string log = session.Log.Text;
+                Assert.Contains("Laser digital pot setting\n150\n", log);
+                Assert.Contains("Peripheral/laser power\nTrue\n", log);
+                Assert.Contains("Fan power\nFalse\n", log);
             });
         }
 
         [Fact]
         public void CtrlRShowsSerialNumberInfoFirmwareAndConfiguration()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    session.ReadWithCtrlR();
-                    string log = session.Log.Text;
-                    Assert.StartsWith("SerNo: SN 000123", log);
-                    Assert.Contains("\nOPC-R1 stand-in Firmware 2.00", log);
-                    Assert.Contains("Numeric Firmware version = 2.0\n", log);
-                    Assert.Contains("Particle validation period (us)\n2.50\nMaximum TOF (us)\n20.00\nBin boundaries ADC op\n87\n115\n", log);
-                    Assert.Contains("Bin boundaries in microns\n0.35\n0.46\n", log);
-                    Assert.Contains("Preset bin weighting\n0\nBin weightings\n1.00\n", log);
-                    Assert.Contains("Sample flow rate (ml/s)\n5.5\n", log);
-                    Assert.Contains("PM values (A, B, C) (um)\n1\n2.5\n10\n", log);
-                }
+                session.Choose(Session.Port);
+                session.ReadWithCtrlR();
+                string log = session.Log.Text;
+                Assert.StartsWith("SerNo: SN 000123", log);
+                Assert.Contains("\nOPC-R1 stand-in Firmware 2.00", log);
+                Assert.Contains("Numeric Firmware version = 2.0\n", log);
+                Assert.Contains("Particle validation period (us)\n2.50\nMaximum TOF (us)\n20.00\nBin boundaries ADC op\n87\n115\n", log);
+                Assert.Contains("Bin boundaries in microns\n0.35\n0.46\n", log);
+                Assert.Contains("Preset bin weighting\n0\nBin weightings\n1.00\n", log);
+                Assert.Contains("Sample flow rate (ml/s)\n5.5\n", log);
+                Assert.Contains("PM values (A, B, C) (um)\n1\n2.5\n10\n", log);
             });
         }
 
         [Fact]
         public void CtrlWWritesTheEditedConfigurationAndKeepsWhatTheLogLacks()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    session.ReadWithCtrlR();
-                    string printed = session.Log.Text;
-                    session.Log.Text = printed.Replace("Maximum TOF (us)\n20.00", "Maximum TOF (us)\n25.00")
-                        .Replace("PM values (A, B, C) (um)\n1\n", "PM values (A, B, C) (um)\n0.1\n");
-                    Ui.AnswerMessageBox(DialogResult.Yes);
-                    session.Press("ctrl+w", () => session.Log.Text.EndsWith("Write OK\n"));
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x3A:")));
-                    Assert.EndsWith("-CD-CC-CC-3D-00-00-20-40-00-00-20-41-3C-78-B0-04", session.DeviceLog.Last(line => line.StartsWith("write 0x3A:")));
+                session.Choose(Session.Port);
+                session.ReadWithCtrlR();
+                string printed = session.Log.Text;
+                session.Log.Text = printed.Replace("Maximum TOF (us)\n20.00", "Maximum TOF (us)\n25.00")
+                    .Replace("PM values (A, B, C) (um)\n1\n", "PM values (A, B, C) (um)\n0.1\n");
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press("ctrl+w", () => session.Log.Text.EndsWith("Write OK\n"));
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x3A:")));
+                Assert.EndsWith("-CD-CC-CC-3D-00-00-20-40-00-00-20-41-3C-78-B0-04", session.DeviceLog.Last(line => line.StartsWith("write 0x3A:")));
 
-                    session.ReadWithCtrlR();
-                    Assert.Contains("Maximum TOF (us)\n25.00\n", session.Log.Text);
-                    Assert.Contains("PM values (A, B, C) (um)\n0.1\n2.5\n10\n", session.Log.Text);
+                session.ReadWithCtrlR();
+                Assert.Contains("Maximum TOF (us)\n25.00\n", session.Log.Text);
+                Assert.Contains("PM values (A, B, C) (um)\n0.1\n2.5\n10\n", session.Log.Text);
 
-                    // Only one heading in the log: every other value is written back as it was.
-                    session.Log.Text = "Particle validation period (us)\n3.00\n";
-                    Ui.AnswerMessageBox(DialogResult.Yes);
-                    session.Press("ctrl+w", () => session.Log.Text.EndsWith("Write OK\n"));
-                    session.ReadWithCtrlR();
-                    Assert.Equal(printed.Replace("validation period (us)\n2.50", "validation period (us)\n3.00")
-                        .Replace("Maximum TOF (us)\n20.00", "Maximum TOF (us)\n25.00").Replace("PM values (A, B, C) (um)\n1\n", "PM values (A, B, C) (um)\n0.1\n"),
-                        session.Log.Text);
+                // Only one heading in the log: every other value is written back as it was.
+                session.Log.Text = "Particle validation period (us)\n3.00\n";
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press("ctrl+w", () => session.Log.Text.EndsWith("Write OK\n"));
+                session.ReadWithCtrlR();
+                Assert.Equal(printed.Replace("validation period (us)\n2.50", "validation period (us)\n3.00")
+                    .Replace("Maximum TOF (us)\n20.00", "Maximum TOF (us)\n25.00").Replace("PM values (A, B, C) (um)\n1\n", "PM values (A, B, C) (um)\n0.1\n"),
+                    session.Log.Text);
 
-                    session.StartSampling(DialogResult.No);
-                    Assert.True(Ui.Pump(() => session.Log.Text.Contains("RollMean_PM10")));
-                    Assert.Contains("PM0.1 = 0.00 μg/m³", session.Log.Text);
-                    Assert.DoesNotContain("PM10 = 0.00 μg/m³", session.Log.Text);
-                }
+                session.StartSampling(DialogResult.No);
+                Assert.True(Ui.Pump(() => session.Log.Text.Contains("RollMean_PM10")));
+                Assert.Contains("PM0.1 = 0.00 μg/m³", session.Log.Text);
+                Assert.DoesNotContain("PM10 = 0.00 μg/m³", session.Log.Text);
             });
         }
 
         [Fact]
         public void AConfigurationLineThatDoesNotParseStopsTheWriteAndTheSensorRecovers()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    session.Log.Text = "PM values (A, B, C) (um)\nsmall\n2.5\n10\n";
-                    Assert.Throws<FormatException>(() => session.Form.Call("DoWriteConfig"));
-                    Ui.Pump(() => false, 700);
-                    session.ReadWithCtrlR();
-                    Assert.Contains("PM values (A, B, C) (um)\n1\n2.5\n10\n", session.Log.Text);
-                    Assert.False(session.DeviceSaid("write 0x3A:"));
-                }
+                session.Choose(Session.Port);
+                session.Log.Text = "PM values (A, B, C) (um)\nsmall\n2.5\n10\n";
+                Assert.Throws<FormatException>(() => session.Form.Call("DoWriteConfig"));
+                Ui.Pump(() => false, 700);
+                session.ReadWithCtrlR();
+                Assert.Contains("PM values (A, B, C) (um)\n1\n2.5\n10\n", session.Log.Text);
+                Assert.False(session.DeviceSaid("write 0x3A:"));
             });
         }
 
@@ -125,40 +113,34 @@ namespace OPC3.Tests
         [InlineData("ctrl+shift+b", "command 0x06", "")]
         public void ConfirmedCommandsReachTheSensorAndNoSendsNothing(string keys, string sensorSays, string log)
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    session.Log.Text = log;
-                    Ui.AnswerMessageBox(DialogResult.No);
-                    session.Press(keys, () => Ui.Answered == 1);
-                    Ui.Pump(() => false, 300);
-                    Assert.Empty(session.DeviceLog.Skip(1));
+                session.Choose(Session.Port);
+                session.Log.Text = log;
+                Ui.AnswerMessageBox(DialogResult.No);
+                session.Press(keys, () => Ui.Answered == 1);
+                Ui.Pump(() => false, 300);
+                Assert.Empty(session.DeviceLog.Skip(1));
 
-                    Ui.AnswerMessageBox(DialogResult.Yes);
-                    session.Press(keys, () => session.Log.Text.EndsWith("Write OK\n"));
-                    Assert.True(Ui.Pump(() => session.DeviceSaid(sensorSays)));
-                }
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press(keys, () => session.Log.Text.EndsWith("Write OK\n"));
+                Assert.True(Ui.Pump(() => session.DeviceSaid(sensorSays)));
             });
         }
 
         [Fact]
         public void CtrlShiftGWritesTheFirstLogLinePaddedTo60CharactersAsSerialNumber()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    session.Log.Text = "LAB 42\nsecond line\n";
-                    Ui.AnswerMessageBox(DialogResult.Yes);
-                    session.Press("ctrl+shift+g", () => session.Log.Text.EndsWith("Write OK\n"));
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x11:")));
-                    Assert.Equal("write 0x11: 4C-41-42-20-34-32" + string.Concat(Enumerable.Repeat("-20", 54)), session.DeviceLog.Last());
-                    session.ReadWithCtrlR();
-                    Assert.StartsWith("SerNo: LAB 42" + new string(' ', 54) + "\n", session.Log.Text);
-                }
+                session.Choose(Session.Port);
+                session.Log.Text = "LAB 42\nsecond line\n";
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press("ctrl+shift+g", () => session.Log.Text.EndsWith("Write OK\n"));
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x11:")));
+                Assert.Equal("write 0x11: 4C-41-42-20-34-32" + string.Concat(Enumerable.Repeat("-20", 54)), session.DeviceLog.Last());
+                session.ReadWithCtrlR();
+                Assert.StartsWith("SerNo: LAB 42" + new string(' ', 54) + "\n", session.Log.Text);
             });
         }
 
@@ -168,25 +150,22 @@ namespace OPC3.Tests
             SaveSkin("UH");
             try
             {
-                Ui.Run(() =>
+                Session.Run("", session =>
                 {
-                    using (Session session = new Session(""))
-                    {
-                        Assert.False(session.Control<Label>("label_LannonixWebsite").Visible);
-                        Assert.False(session.Control<Label>("label_UH").Visible);
-                        session.Choose(Session.Port);
-                        Label meanToF = session.Control<Label>("label_MeanTOF");
-                        session.Press("ctrl+m", () => meanToF.Visible);
-                        session.Press("ctrl+m", () => !meanToF.Visible);
-                        ComboBox clock = session.Control<ComboBox>("comboBox_ClkDiv");
-                        session.Press("ctrl+f", () => clock.Visible);
-                        Button offset = session.Control<Button>("button_offset1byte");
-                        session.Press("ctrl+o", () => offset.Visible);
-                        offset.PerformClick();
-                        Assert.False(offset.Visible);
-                        System.IO.Ports.SerialPort port = session.Control<System.IO.Ports.SerialPort>("USB_ISS");
-                        Assert.True(Ui.Pump(() => port.BytesToRead == 1));
-                    }
+                    Assert.False(session.Control<Label>("label_LannonixWebsite").Visible);
+                    Assert.False(session.Control<Label>("label_UH").Visible);
+                    session.Choose(Session.Port);
+                    Label meanToF = session.Control<Label>("label_MeanTOF");
+                    session.Press("ctrl+m", () => meanToF.Visible);
+                    session.Press("ctrl+m", () => !meanToF.Visible);
+                    ComboBox clock = session.Control<ComboBox>("comboBox_ClkDiv");
+                    session.Press("ctrl+f", () => clock.Visible);
+                    Button offset = session.Control<Button>("button_offset1byte");
+                    session.Press("ctrl+o", () => offset.Visible);
+                    offset.PerformClick();
+                    Assert.False(offset.Visible);
+                    System.IO.Ports.SerialPort port = session.Control<System.IO.Ports.SerialPort>("USB_ISS");
+                    Assert.True(Ui.Pump(() => port.BytesToRead == 1));
                 });
             }
             finally
@@ -208,23 +187,20 @@ namespace OPC3.Tests
         [Fact]
         public void ClosingConfirmedSwitchesLaserAndFanOffAndFreesThePort()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.Choose(Session.Port);
-                    string usedInterfaces = session.Form.Get<string>("OPCUsedInterfaceFilename");
-                    Ui.AnswerMessageBox(DialogResult.No);
-                    session.Form.Close();
-                    Assert.True(session.Form.Visible && !session.Form.IsDisposed);
-                    Assert.False(session.DeviceSaid("write 0x03:"));
+                session.Choose(Session.Port);
+                string usedInterfaces = session.Form.Get<string>("OPCUsedInterfaceFilename");
+                Ui.AnswerMessageBox(DialogResult.No);
+                session.Form.Close();
+                Assert.True(session.Form.Visible && !session.Form.IsDisposed);
+                Assert.False(session.DeviceSaid("write 0x03:"));
 
-                    Ui.AnswerMessageBox(DialogResult.Yes);
-                    session.Form.Close();
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 00")));
-                    Assert.False(session.Form.Visible);
-                    Assert.DoesNotContain(Session.Port, File.ReadAllLines(usedInterfaces));
-                }
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Form.Close();
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 00")));
+                Assert.False(session.Form.Visible);
+                Assert.DoesNotContain(Session.Port, File.ReadAllLines(usedInterfaces));
             });
         }
     }

@@ -10,47 +10,41 @@ namespace OPC3.Tests
         [Fact]
         public void AHistogramWithAWrongChecksumStopsRecoversAndSamplingGoesOn()
         {
-            Ui.Run(() =>
+            Session.Run("--bad-crc 3", session =>
             {
-                using (Session session = new Session("--bad-crc 3"))
-                {
-                    session.StartSampling(DialogResult.No);
-                    Assert.True(Ui.Pump(() => session.Log.Text.Contains("Datapacket error"), 15000));
-                    Assert.Contains("Stopping Sampling", session.Log.Text);
-                    Assert.Contains("0 7 9 146", session.Log.Text);
-                    Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 03")));
-                    Assert.True(session.Sampling);
-                    int read = session.Histograms;
-                    Assert.True(Ui.Pump(() => session.Histograms >= read + 2 && session.Log.Text.Contains("RollMean_PM10")));
-                    Assert.Equal("Connected", session.Connection);
-                }
+                session.StartSampling(DialogResult.No);
+                Assert.True(Ui.Pump(() => session.Log.Text.Contains("Datapacket error"), 15000));
+                Assert.Contains("Stopping Sampling", session.Log.Text);
+                Assert.Contains("0 7 9 146", session.Log.Text);
+                Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x03: 03")));
+                Assert.True(session.Sampling);
+                int read = session.Histograms;
+                Assert.True(Ui.Pump(() => session.Histograms >= read + 2 && session.Log.Text.Contains("RollMean_PM10")));
+                Assert.Equal("Connected", session.Connection);
             });
         }
 
         [Fact]
         public void ThePortReCheckReopensThePortOrDisconnectsWhenTheAdapterIsGone()
         {
-            Ui.Run(() =>
+            Session.Run("", session =>
             {
-                using (Session session = new Session(""))
-                {
-                    session.StartSampling(DialogResult.No);
-                    Assert.True(Ui.Pump(() => session.Histograms >= 3));
-                    Timer recheck = session.Control<Timer>("timer_USBConnChk");
-                    string usedInterfaces = session.Form.Get<string>("OPCUsedInterfaceFilename");
-                    Assert.Contains(Session.Port, File.ReadAllLines(usedInterfaces));
+                session.StartSampling(DialogResult.No);
+                Assert.True(Ui.Pump(() => session.Histograms >= 3));
+                Timer recheck = session.Control<Timer>("timer_USBConnChk");
+                string usedInterfaces = session.Form.Get<string>("OPCUsedInterfaceFilename");
+                Assert.Contains(Session.Port, File.ReadAllLines(usedInterfaces));
 
-                    session.Form.Call("timer_USBConnChk_Tick", recheck, EventArgs.Empty);
-                    Assert.True(session.Sampling);
-                    int read = session.Histograms;
-                    Assert.True(Ui.Pump(() => session.Histograms >= read + 2));
+                session.Form.Call("timer_USBConnChk_Tick", recheck, EventArgs.Empty);
+                Assert.True(session.Sampling);
+                int read = session.Histograms;
+                Assert.True(Ui.Pump(() => session.Histograms >= read + 2));
 
-                    session.StopStandIn();
-                    session.Form.Call("timer_USBConnChk_Tick", recheck, EventArgs.Empty);
-                    Assert.Equal("Not connected", session.Connection);
-                    Assert.False(session.Sampling);
-                    Assert.DoesNotContain(Session.Port, File.ReadAllLines(usedInterfaces));
-                }
+                session.StopStandIn();
+                session.Form.Call("timer_USBConnChk_Tick", recheck, EventArgs.Empty);
+                Assert.Equal("Not connected", session.Connection);
+                Assert.False(session.Sampling);
+                Assert.DoesNotContain(Session.Port, File.ReadAllLines(usedInterfaces));
             });
         }
     }

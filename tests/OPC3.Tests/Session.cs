@@ -132,6 +132,12 @@ namespace OPC3.Tests
             Application.DoEvents();
         }
 
+        /// <summary>Runs the body on the UI thread with a new session, closed afterwards.</summary>
+        public static void Run(string standInOptions, Action<Session> body)
+        {
+            Ui.Run(() => { using (Session session = new Session(standInOptions)) body(session); });
+        }
+
         public TextBox Log { get { return Form.Get<TextBox>("textBox1"); } }
         public string Connection { get { return Form.Get<Label>("label_Connected").Text; } }
 

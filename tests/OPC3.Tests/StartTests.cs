@@ -10,16 +10,13 @@ namespace OPC3.Tests
         [Fact]
         public void MainWindowOpensWithItsTitleAndPortList()
         {
-            Ui.Run(() =>
+            Session.Run(null, session =>
             {
-                using (Session session = new Session())
-                {
-                    Assert.Equal("OPC R1", session.Form.Text);
-                    ComboBox ports = session.Form.Get<ComboBox>("comboBox_USBISS");
-                    Assert.True(ports.Visible);
-                    session.Form.Call("comboBox_USBISS_DropDown", ports, EventArgs.Empty);
-                    Assert.Contains("None", ports.Items.Cast<object>().Select(item => item.ToString()));
-                }
+                Assert.Equal("OPC R1", session.Form.Text);
+                ComboBox ports = session.Form.Get<ComboBox>("comboBox_USBISS");
+                Assert.True(ports.Visible);
+                session.Form.Call("comboBox_USBISS_DropDown", ports, EventArgs.Empty);
+                Assert.Contains("None", ports.Items.Cast<object>().Select(item => item.ToString()));
             });
         }
     }
