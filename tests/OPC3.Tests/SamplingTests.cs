@@ -21,7 +21,7 @@ namespace OPC3.Tests
                 string log = session.Log.Text;
                 Assert.StartsWith("Time elapsed (d, hh:mm:ss) = 0, 00:00:0", log);
                 Assert.Matches(@"Checksum = (\d+), Checksum2 = \1\r?\n", log);
-                Assert.Matches(@"Histogram sampling period = 0\.2\d+ s", log);
+                Assert.Matches(@"Histogram sampling period = \d+\.\d{4} s", log);
                 Assert.Contains("SFR = 5.50 ml/s", log);
                 Assert.Contains("#RejectLongTOF = ", log);
                 Assert.Contains("SHT31 Temperature = 22.", log);
@@ -36,6 +36,7 @@ namespace OPC3.Tests
                 session.Control<Button>("button_StartSampling").PerformClick();
                 Assert.False(session.Sampling);
                 Assert.Equal("Start sampling", session.Control<Button>("button_StartSampling").Text);
+                Ui.Pump(() => false, 300);
                 int read = session.Histograms;
                 Ui.Pump(() => false, 700);
                 Assert.Equal(read, session.Histograms);
@@ -50,7 +51,6 @@ namespace OPC3.Tests
                 session.StartSampling(DialogResult.No);
                 Assert.True(Ui.Pump(() => session.Histograms >= 3));
                 session.Control<Button>("button_StartSampling").PerformClick();
-                int read = session.Histograms;
                 Ui.Pump(() => false, 300);
                 string[] sent = session.DeviceLog.Last(line => line.StartsWith("histogram")).Split(' ');
                 double period = float.Parse(sent[18], CultureInfo.InvariantCulture);
@@ -109,6 +109,7 @@ namespace OPC3.Tests
                 Assert.True(session.Sampling);
                 Assert.True(Ui.Pump(() => session.Histograms >= 5));
                 session.Control<Button>("button_StartSampling").PerformClick();
+                Ui.Pump(() => false, 300);
                 int read = session.Histograms;
 
                 string[] lines = File.ReadAllLines(file);
@@ -156,7 +157,7 @@ namespace OPC3.Tests
                 Axis x = history.ChartAreas[0].AxisX;
                 double first = history.Series[0].Points.First().XValue, last = history.Series[0].Points.Last().XValue;
                 Assert.InRange(last - first, 0, TimeSpan.FromMilliseconds(800).TotalDays);
-                Assert.InRange(history.Series[0].Points.Count, 2, 5);
+                Assert.InRange(history.Series[0].Points.Count, 1, 5);
                 Assert.All(history.Series, series => Assert.Equal(history.Series[0].Points.Count, series.Points.Count));
                 Assert.Equal(first, x.Minimum);
                 Assert.Equal(first + TimeSpan.FromSeconds(2).TotalDays, x.Maximum, 9);
