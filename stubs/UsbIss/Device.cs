@@ -18,6 +18,10 @@ namespace UsbIssStandIn
         readonly Random random = new Random();
         readonly int badHistogram;
         readonly bool noSensor;
+        readonly byte muteCommand;
+        readonly int muteAt;
+        int muteSeen;
+        bool muted;
         byte mode = 0x40;
 
         ushort[] binBounds;
@@ -36,10 +40,12 @@ namespace UsbIssStandIn
         int position;
         DateTime lastTransfer;
 
-        public Device(int badHistogram, bool noSensor)
+        public Device(int badHistogram, bool noSensor, byte muteCommand, int muteAt)
         {
             this.badHistogram = badHistogram;
             this.noSensor = noSensor;
+            this.muteCommand = muteCommand;
+            this.muteAt = muteAt;
             binBounds = binBoundsUm.Select(um => (ushort)(um * 250)).ToArray();
         }
 
@@ -68,9 +74,16 @@ namespace UsbIssStandIn
             if (mode != 0x92 || noSensor)
                 return reply;
             reply[0] = 0xFF;
-            if (data != null && (DateTime.Now - lastTransfer).TotalSeconds > 0.5)
+            if (data != null && (DateTime.Now - lastTransfer).TotalSeconds > 2)
                 data = null; // a sensor gives up on an unfinished data phase
             lastTransfer = DateTime.Now;
+            if (data != null && muted)
+            {
+                // no answer at all to the data phase of the muted command, which the sensor drops
+                muted = false;
+                data = null;
+                return new byte[0];
+            }
             for (int i = 1; i < count; i++)
                 reply[i] = Exchange(frame[i]);
             return reply;
@@ -101,6 +114,7 @@ namespace UsbIssStandIn
         {
             command = input;
             position = 0;
+            muted = input == muteCommand && ++muteSeen == muteAt;
             switch (input)
             {
                 case 0x3F: data = Padded("OPC-R1 stand-in Firmware 2.00"); break;

@@ -2,8 +2,9 @@
 // that opens a pseudo-terminal, links /dev/ttyUSB<N> and ./COM<N> to it and answers the bytes
 // that OPC3 sends, keeping the sensor's state. It ends, removing the links, when its standard
 // input closes.
-// Usage: mono UsbIssStandIn.exe N [--bad-crc K | --no-sensor]
-//   --bad-crc K: the K-th histogram read gets a wrong checksum; --no-sensor: only the adapter answers.
+// Usage: mono UsbIssStandIn.exe N [--bad-crc K | --no-sensor | --mute C K]
+//   --bad-crc K: the K-th histogram read gets a wrong checksum; --no-sensor: only the adapter answers;
+//   --mute C K: the data phase of the K-th sensor command C (hex) gets no answer.
 using System;
 using System.IO;
 using System.Linq;
@@ -50,7 +51,9 @@ namespace UsbIssStandIn
             }
             Console.WriteLine("USB-ISS stand-in on " + slave + " as COM" + number);
 
-            Device device = new Device(badHistogram, args.Contains("--no-sensor"));
+            int mute = Array.IndexOf(args, "--mute");
+            Device device = new Device(badHistogram, args.Contains("--no-sensor"),
+                mute > 0 ? Convert.ToByte(args[mute + 1], 16) : (byte)0, mute > 0 ? int.Parse(args[mute + 2]) : 0);
             new Thread(() =>
             {
                 byte[] frame = new byte[1024];
