@@ -1141,22 +1141,20 @@ namespace OPC3
                 }
                 return Result;
             }
-            byte FinalIndex = 0;
+            int FinalIndex = 0;
             bool BinBoundsOK = false;
             // Every section is optional. When its heading line is found, the values are parsed
             // from the lines that follow; otherwise the values cached from the last read are
             // written back.
             if (textBox1.Lines.Count() > 0)
             {
-                // The loop index is a byte, so a textbox longer than 255 lines makes it wrap
-                // around and never end.
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     //"Bin boundaries ADC op"
                     if (textBox1.Lines[i].Contains("Bin boundaries ADC op"))
                     {
                         BinBoundsOK = true;
-                        FinalIndex = (byte)(i + 1); //used again for others below
+                        FinalIndex = i + 1; //used again for others below
                         break;
                     }
                 }
@@ -1192,12 +1190,12 @@ namespace OPC3
             bool BinBoundsInMicronsOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Bin boundaries in microns"))
                     {
                         BinBoundsInMicronsOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1259,12 +1257,12 @@ namespace OPC3
             bool WeightingsOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Bin weightings"))
                     {
                         WeightingsOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1325,12 +1323,12 @@ namespace OPC3
             bool GainScaleCoeffOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Gain scaling coefficient"))
                     {
                         GainScaleCoeffOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1354,12 +1352,12 @@ namespace OPC3
             bool PMvaluesOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("PM values (A, B, C) (um)"))
                     {
                         PMvaluesOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1407,12 +1405,12 @@ namespace OPC3
             bool ToFtoSFRfactorOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("ToF to SFR factor"))
                     {
                         ToFtoSFRfactorOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1429,12 +1427,12 @@ namespace OPC3
             bool PartValidationPeriodOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Particle validation period (us)"))
                     {
                         PartValidationPeriodOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1455,12 +1453,12 @@ namespace OPC3
             bool MaxTOFOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Maximum TOF (us)"))
                     {
                         MaxTOFOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -1502,7 +1500,7 @@ namespace OPC3
         private bool DoWriteBinWeightingIndex()
         {
             bool Result = false;
-            byte FinalIndex = 0;
+            int FinalIndex = 0;
 
             if (!this.SendSPICommandByte(0x05))
             {
@@ -1517,12 +1515,12 @@ namespace OPC3
             bool PresetBinWeightingOK = false;
             if (textBox1.Lines.Count() > 0)
             {
-                for (byte i = 0; i <= (textBox1.Lines.Count() - 1); i++)
+                for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     if (textBox1.Lines[i].Contains("Preset bin weighting"))
                     {
                         PresetBinWeightingOK = true;
-                        FinalIndex = (byte)(i + 1);
+                        FinalIndex = i + 1;
                         break;
                     }
                 }
@@ -2107,7 +2105,14 @@ namespace OPC3
                     DialogResult Result = MessageBox.Show("Are you sure you want to change the current OPC configuration?", "Change config", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
                     if (Result == DialogResult.Yes)
                     {
-                        DoWriteConfig();
+                        try
+                        {
+                            DoWriteConfig();
+                        }
+                        catch (Exception ex)
+                        {
+                            textBox1.AppendText("ERROR WriteConfig " + ex.Message + Environment.NewLine);
+                        }
                     }
                 }
                 if ((ModifierKeys == (Keys.Control | Keys.Shift)))
@@ -2115,7 +2120,14 @@ namespace OPC3
                     DialogResult Result = MessageBox.Show("Are you sure you want to change the Bin Weighting Index? This will overwrite any unsaved bin weighting data!", "Change config", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
                     if (Result == DialogResult.Yes)
                     {
-                        DoWriteBinWeightingIndex();
+                        try
+                        {
+                            DoWriteBinWeightingIndex();
+                        }
+                        catch (Exception ex)
+                        {
+                            textBox1.AppendText("ERROR WriteBinWeightingIndex " + ex.Message + Environment.NewLine);
+                        }
                     }
                 }
             }

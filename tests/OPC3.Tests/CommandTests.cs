@@ -75,8 +75,8 @@ namespace OPC3.Tests
                 Assert.Contains("Maximum TOF (us)\n25.00\n", session.Log.Text);
                 Assert.Contains("PM values (A, B, C) (um)\n0.1\n2.5\n10\n", session.Log.Text);
 
-                // Only one heading in the log: every other value is written back as it was.
-                session.Log.Text = "Particle validation period (us)\n3.00\n";
+                // Only one heading in the log, after 300 other lines: every other value is written back as it was.
+                session.Log.Text = new string('\n', 300) + "Particle validation period (us)\n3.00\n";
                 Ui.AnswerMessageBox(DialogResult.Yes);
                 session.Press("ctrl+w", () => session.Log.Text.EndsWith("Write OK\n"));
                 session.ReadWithCtrlR();
@@ -98,8 +98,9 @@ namespace OPC3.Tests
             {
                 session.Choose(Session.Port);
                 session.Log.Text = "PM values (A, B, C) (um)\nsmall\n2.5\n10\n";
-                Assert.Throws<FormatException>(() => session.Form.Call("DoWriteConfig"));
-                Ui.Pump(() => false, 700);
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press("ctrl+w", () => session.Log.Text.Contains("ERROR WriteConfig "));
+                Ui.Pump(() => false, 2100);
                 session.ReadWithCtrlR();
                 Assert.Contains("PM values (A, B, C) (um)\n1\n2.5\n10\n", session.Log.Text);
                 Assert.False(session.DeviceSaid("write 0x3A:"));

@@ -28,11 +28,9 @@ namespace OPC3.Tests
         public static void Run(Action body)
         {
             Exception error = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim())
-            {
-                Work.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
-                done.Wait();
-            }
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            Work.Add(() => { try { body(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+            if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("the UI thread hangs");
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
@@ -211,7 +209,7 @@ namespace OPC3.Tests
         {
             FocusWindow();
             Process.Start("xdotool", "key " + keys).WaitForExit();
-            Assert.True(Ui.Pump(until), "nothing came of " + keys);
+            Assert.True(Ui.Pump(until), "nothing came of " + keys + ": " + Log.Text);
         }
 
         public void ReadWithCtrlR()
