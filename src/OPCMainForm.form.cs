@@ -156,9 +156,8 @@ namespace OPC3
         /// <remarks>Returns False if an error occurs.</remarks>
         private bool ReadPacketBufferBytes(byte NumOfBytes)
         {
-            // Reads NumOfBytes payload bytes into PacketBufferGlobal[0..NumOfBytes-1]. It always
-            // returns true, so a timeout shows up only as 0x88 in SerBuf[1], which is copied into
-            // PacketBufferGlobal[0].
+            // Reads NumOfBytes payload bytes into PacketBufferGlobal[0..NumOfBytes-1]. It returns
+            // false when the reply times out.
             bool Result = false;
 
             USB_ISS.Read(SerBuf, 0, this.USB_ISS.BytesToRead); //Clear out any unwanted data left in input buffer
@@ -175,14 +174,13 @@ namespace OPC3
             this.iss_transmit((byte)(1 + NumOfBytes)); //header plus payload
             // The adapter returns one byte per byte sent, so the reply length matches the header
             // plus the payload.
-            this.iss_receive((byte)(1 + NumOfBytes)); //1+ for F3 non-requested data response
+            Result = this.iss_receive((byte)(1 + NumOfBytes)); //1+ for F3 non-requested data response
             //end of payload
             //copy payload to PacketBuffer
             for (byte i = 1; i <= NumOfBytes; i++)
             {
                 PacketBufferGlobal[i - 1] = SerBuf[i]; //Read Data Byte0
             }
-            Result = true;
             return Result;
         }
 
@@ -192,7 +190,7 @@ namespace OPC3
         private bool WritePacketBufferBytes(byte NumOfBytes)
         {
             // Mirror of ReadPacketBufferBytes that sends PacketBufferGlobal[0..NumOfBytes-1]. It
-            // also always returns true, so the callers' failure branches never run from here.
+            // also returns false when the reply times out.
             bool Result = false;
 
             USB_ISS.Read(SerBuf, 0, this.USB_ISS.BytesToRead); //Clear out any unwanted data left in input buffer
@@ -205,9 +203,8 @@ namespace OPC3
                 SerBuf[i] = PacketBufferGlobal[i - 1]; //Write Data Byte0
             }
             this.iss_transmit((byte)(1 + NumOfBytes)); //header plus payload
-            this.iss_receive((byte)(1 + NumOfBytes)); //1+ for F3 non-requested data response
+            Result = this.iss_receive((byte)(1 + NumOfBytes)); //1+ for F3 non-requested data response
             //end of payload
-            Result = true;
             return Result;
         }
         /// <summary>Update OPC control related graphical controls.</summary>
@@ -1565,24 +1562,20 @@ namespace OPC3
                 }
                 return Result;
             }
-            // With an empty textbox the buffer is not filled, and whatever bytes it last held are
-            // written as the serial number.
-            if (textBox1.Lines.Count() > 0)
+            //only the first line of the textbox is used for the Serial Number of the device; an
+            //empty textbox gives an empty first line
+            strTemp = textBox1.Lines.FirstOrDefault() ?? "";
+            for (byte i = 0; i <= 59; i++)
             {
-                //only the first line of the textbox is used for the Serial Number of the device
-                strTemp = textBox1.Lines[0];
-                for (byte i = 0; i <= 59; i++)
+                if (strTemp.Length > i)
                 {
-                    if (strTemp.Length > i)
-                    {
-                        // Characters are cut to their low byte, and text beyond 60 characters is
-                        // dropped.
-                        PacketBufferGlobal[i] = (byte)(strTemp[i]);
-                    }
-                    else
-                    {
-                        PacketBufferGlobal[i] = 32; //pad right with ' '
-                    }
+                    // Characters are cut to their low byte, and text beyond 60 characters is
+                    // dropped.
+                    PacketBufferGlobal[i] = (byte)(strTemp[i]);
+                }
+                else
+                {
+                    PacketBufferGlobal[i] = 32; //pad right with ' '
                 }
             }
             if (WritePacketBufferBytes(60))
@@ -1812,10 +1805,10 @@ namespace OPC3
             {
                 try
                 {
-                    this.GetHistogram(InitialHistogram);
+                    bool HistogramRead = this.GetHistogram(InitialHistogram);
                     // The data is written only after a good non-initial histogram, so a stale
                     // DataString from an earlier tick is never logged.
-                    if (checkBox_Save.Checked && !(DatapacketError) && !(InitialHistogram))
+                    if (checkBox_Save.Checked && HistogramRead && !(DatapacketError) && !(InitialHistogram))
                     {
                         try
                         {
@@ -1880,9 +1873,10 @@ namespace OPC3
 
         /// <summary>Serial port receive.</summary>
         /// <param name="read_bytes">Number of bytes to expect into SerBuf().</param>
-        /// <remarks>Reads to global var SerBuf.  Times out after about 100ms and then sets SerBuf[1] to NACK.</remarks>
-        private void iss_receive(byte read_bytes)
+        /// <remarks>Reads to global var SerBuf.  Times out after about 100ms and then sets SerBuf[1] to NACK.  Returns false if an error occurs.</remarks>
+        private bool iss_receive(byte read_bytes)
         {
+            bool Result = false;
             ushort LoopTO = 0;
             const ushort SERIAL_RX_TIMEOUT = 100; //ms
             try
@@ -1897,6 +1891,7 @@ namespace OPC3
                 if (LoopTO < SERIAL_RX_TIMEOUT)
                 {
                     USB_ISS.Read(SerBuf, 0, read_bytes);
+                    Result = true;
                 }
                 else
                 {
@@ -1913,6 +1908,7 @@ namespace OPC3
             {
                 SerBuf[1] = 0x88; //Set PIC to NACK
             }
+            return Result;
         }
 
         private void Delay_s(double DelayInSecs)

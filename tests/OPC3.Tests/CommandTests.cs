@@ -129,19 +129,36 @@ namespace OPC3.Tests
             });
         }
 
-        [Fact]
-        public void CtrlShiftGWritesTheFirstLogLinePaddedTo60CharactersAsSerialNumber()
+        [Theory]
+        [InlineData("LAB 42\nsecond line\n", "LAB 42")]
+        [InlineData("", "")]
+        public void CtrlShiftGWritesTheFirstLogLinePaddedTo60CharactersAsSerialNumber(string log, string serial)
         {
             Session.Run("", session =>
             {
                 session.Choose(Session.Port);
-                session.Log.Text = "LAB 42\nsecond line\n";
+                session.Log.Text = log;
                 Ui.AnswerMessageBox(DialogResult.Yes);
                 session.Press("ctrl+shift+g", () => session.Log.Text.EndsWith("Write OK\n"));
                 Assert.True(Ui.Pump(() => session.DeviceSaid("write 0x11:")));
-                Assert.Equal("write 0x11: 4C-41-42-20-34-32" + string.Concat(Enumerable.Repeat("-20", 54)), session.DeviceLog.Last());
+                Assert.Equal("write 0x11: " + BitConverter.ToString(System.Text.Encoding.ASCII.GetBytes(serial.PadRight(60))), session.DeviceLog.Last());
                 session.ReadWithCtrlR();
-                Assert.StartsWith("SerNo: LAB 42" + new string(' ', 54) + "\n", session.Log.Text);
+                Assert.StartsWith("SerNo: " + serial.PadRight(60) + "\n", session.Log.Text);
+            });
+        }
+
+        [Theory]
+        [InlineData("--mute 10 2", "ctrl+r", "ERROR ReadInfoStr 243\n", "SerNo:")]
+        [InlineData("--mute 11 1", "ctrl+shift+g", "ERROR WriteSerNo 243\n", "Write OK")]
+        public void AReplyThatTimesOutIsAnErrorAndNothingIsTakenFromIt(string standIn, string keys, string error, string notShown)
+        {
+            Session.Run(standIn, session =>
+            {
+                session.Choose(Session.Port);
+                session.Log.Text = "LAB 42\n";
+                Ui.AnswerMessageBox(DialogResult.Yes);
+                session.Press(keys, () => session.Log.Text.Contains(error));
+                Assert.DoesNotContain(notShown, session.Log.Text);
             });
         }
 

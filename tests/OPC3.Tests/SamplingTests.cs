@@ -94,11 +94,13 @@ namespace OPC3.Tests
             });
         }
 
-        [Fact]
-        public void RecordingWritesTheHeaderAndARowPerHistogramAfterTheFirst()
+        [Theory]
+        [InlineData("", 2)]
+        [InlineData("--mute 30 4", 3)]
+        public void RecordingWritesTheHeaderAndARowPerHistogramReadAfterTheFirst(string standIn, int notWritten)
         {
             string file = Path.Combine(Path.GetTempPath(), "opc3-" + Guid.NewGuid().ToString("N") + ".csv");
-            Session.Run("", session =>
+            Session.Run(standIn, session =>
             {
                 Ui.Answer(form => form.Text == "Set output file", dialog =>
                 {
@@ -121,8 +123,9 @@ namespace OPC3.Tests
                 Assert.Equal(new[] { "OADateTime", "Bin00" }, columns.Take(2));
                 Assert.Equal("RollMean_PM10", columns.Last());
                 string[] rows = lines.Skip(data + 2).ToArray();
-                Assert.Equal(read - 2, rows.Length);
+                Assert.Equal(read - notWritten, rows.Length);
                 Assert.All(rows, row => Assert.Equal(columns.Length, row.Split(',').Length));
+                Assert.Equal(rows.Length, rows.Select(row => row.Split(',')[0]).Distinct().Count());
             });
             File.Delete(file);
         }
