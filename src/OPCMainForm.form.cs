@@ -94,7 +94,7 @@ namespace OPC3
         double Num_of_ml;
         byte ChartDisplayNum;
         byte USBISS_found = 0;
-        string OPCUsedInterfaceFilename = string.Concat(System.Environment.SystemDirectory, "\\OPCUsedInterfaces.txt");
+        string OPCUsedInterfaceFilename = Path.Combine(Path.GetTempPath(), "OPCUsedInterfaces.txt");
         string Delimiter;
         bool DatapacketError;
         ushort FirmwareVer;
@@ -2180,14 +2180,14 @@ namespace OPC3
         {
             if (saveFileDialog1.FileName != "")
             {
-                // Opens the file for overwrite; the writer stays open until sampling stops or the
-                // form closes.
+                // Opens the file for overwrite; the writer stays open until sampling stops, the
+                // next recording starts or the form closes.
+                if (writer != null) { writer.Close(); }
                 writer = new StreamWriter(saveFileDialog1.FileName);
                 writer.WriteLine("Software ver: OPC-R1 Lannonix " + Process.GetCurrentProcess().MainModule.FileVersionInfo.ProductVersion);
                 writer.WriteLine("Device SerNo" + Delimiter + SerialString);
                 writer.WriteLine("InfoString" + Delimiter + InfoString);
-                // This line uses a literal comma where the others use Delimiter.
-                writer.WriteLine("Laser digital pot setting," + LaserDACValue.ToString());
+                writer.WriteLine("Laser digital pot setting" + Delimiter + LaserDACValue.ToString());
                 writer.WriteLine("Gain scaling coeff" + Delimiter + GainScaleCoeff.ToString());
                 writer.WriteLine("ToF to SFR factor" + Delimiter + ToFtoSFRfactor.ToString());
                 string Datastring = "Bins";
@@ -2238,23 +2238,23 @@ namespace OPC3
                     Datastring = Datastring + Delimiter + "Bin" + i.ToString("D2");
                 }
                 //
-                Datastring += "," + "MeanToFBin1(us)"
-                              + "," + "MeanToFBin3(us)"
-                              + "," + "MeanToFBin5(us)"
-                              + "," + "MeanToFBin7(us)"
-                              + "," + "Count/s"
-                              + "," + "SamplingPeriod(s)"
-                              + "," + "SFR(ml/s)";
-                Datastring += "," + "#RejectGlitch"
-                              + "," + "#RejectLongTOF"
-                              + "," + "Temperature(C)"
-                              + "," + "RelativeHumidity(%)";
-                Datastring += "," + "PM" + M_A.ToString() + "(ug/m3)"
-                              + "," + "PM" + M_B.ToString() + "(ug/m3)"
-                              + "," + "PM" + M_C.ToString() + "(ug/m3)"
-                              + "," + "RollMean_PM" + M_A.ToString()
-                              + "," + "RollMean_PM" + M_B.ToString()
-                              + "," + "RollMean_PM" + M_C.ToString();
+                Datastring += Delimiter + "MeanToFBin1(us)"
+                              + Delimiter + "MeanToFBin3(us)"
+                              + Delimiter + "MeanToFBin5(us)"
+                              + Delimiter + "MeanToFBin7(us)"
+                              + Delimiter + "Count/s"
+                              + Delimiter + "SamplingPeriod(s)"
+                              + Delimiter + "SFR(ml/s)";
+                Datastring += Delimiter + "#RejectGlitch"
+                              + Delimiter + "#RejectLongTOF"
+                              + Delimiter + "Temperature(C)"
+                              + Delimiter + "RelativeHumidity(%)";
+                Datastring += Delimiter + "PM" + M_A.ToString() + "(ug/m3)"
+                              + Delimiter + "PM" + M_B.ToString() + "(ug/m3)"
+                              + Delimiter + "PM" + M_C.ToString() + "(ug/m3)"
+                              + Delimiter + "RollMean_PM" + M_A.ToString()
+                              + Delimiter + "RollMean_PM" + M_B.ToString()
+                              + Delimiter + "RollMean_PM" + M_C.ToString();
                 try
                 {
                     writer.WriteLine(Datastring);
