@@ -401,10 +401,10 @@ namespace OPC3
             // DataArrayLength is 64 once connected; sampling before DoConnect would leave it 0 and
             // make the index writes below throw.
             byte[] HistData = new byte[DataArrayLength];
-            if (!SendSPICommandByte(0x30))
+            if (!SendSPICommandByte(__Global.SPIReadHist))
             {
                 textBox1.AppendText("ERROR GetHistogram " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -425,7 +425,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR GetHistogram " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -677,7 +677,7 @@ namespace OPC3
                 this.USB_ISS.DiscardOutBuffer();
                 this.USB_ISS.DiscardInBuffer();
                 textBox1.AppendText("ERROR GetHistogram " + PacketBufferGlobal[1].ToString() + " " + PacketBufferGlobal[2].ToString() + " " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine); //unexpected data so don't write to textbox1_text
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -694,7 +694,7 @@ namespace OPC3
             if (!SendSPICommandByte(SPI_command))
             {
                 textBox1.AppendText("ERROR ReadInfoStr " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -704,7 +704,7 @@ namespace OPC3
             // before calling.
             if (this.ReadPacketBufferBytes(60))
             {
-                if (SPI_command == 0x3f)
+                if (SPI_command == __Global.SPIReadInfoStr)
                 {
                     for (byte i = 0; i <= 59; i++)
                     {
@@ -713,7 +713,7 @@ namespace OPC3
                         InfoString += new String((char)PacketBufferGlobal[i], 1);
                     }
                 }
-                if (SPI_command == 0x10)
+                if (SPI_command == __Global.SPIReadSerialStr)
                 {
                     for (byte i = 0; i <= 59; i++)
                     {
@@ -725,7 +725,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadInfoStr " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -738,10 +738,10 @@ namespace OPC3
         private bool DoReadDACstatus()
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x13))
+            if (!SendSPICommandByte(__Global.SPIReadDACstatus))
             {
                 textBox1.AppendText("ERROR ReadDACstatus " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -758,7 +758,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadDACstatus " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -771,10 +771,10 @@ namespace OPC3
         private bool DoReadFirmwareVerNumeric()
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x12))
+            if (!SendSPICommandByte(__Global.SPIReadFirmwareVerN))
             {
                 textBox1.AppendText("ERROR ReadFirmwareVerN " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -789,7 +789,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadFirmwareVerN " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -804,10 +804,10 @@ namespace OPC3
         private bool DoWriteDACVal(byte Channel, byte DACVal)
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x04))
+            if (!SendSPICommandByte(__Global.SPIWriteDAC))
             {
                 textBox1.AppendText("ERROR WriteDACVal " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -822,7 +822,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR WriteDACVal " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -836,10 +836,10 @@ namespace OPC3
         private bool DoPWR(byte OptionByte=0)
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x03))
+            if (!SendSPICommandByte(__Global.SPIShutdown))
             {
                 textBox1.AppendText("ERROR PWR " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -874,7 +874,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR PWR " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -887,10 +887,10 @@ namespace OPC3
         private bool DoSaveConfigInNVR()
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x43))
+            if (!SendSPICommandByte(__Global.SPISaveConfigInNVR))
             {
                 textBox1.AppendText("ERROR SaveConfigInNVR " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -911,7 +911,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR SaveConfigInNVR " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -930,7 +930,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -943,10 +943,10 @@ namespace OPC3
         private bool DoReadConfig(bool Initial = true)
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x3c)) //bin boundaries ADC
+            if (!SendSPICommandByte(__Global.SPIReadConfig)) //bin boundaries ADC
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -964,7 +964,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -982,7 +982,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1011,7 +1011,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1028,7 +1028,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1045,7 +1045,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1072,7 +1072,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1091,10 +1091,10 @@ namespace OPC3
         private bool DoReadPM()
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x32))
+            if (!SendSPICommandByte(__Global.SPIReadPM))
             {
                 textBox1.AppendText("ERROR ReadPM " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1116,7 +1116,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR ReadPM " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1129,10 +1129,10 @@ namespace OPC3
         private bool DoWriteConfig()
         {
             bool Result = false;
-            if (!SendSPICommandByte(0x3a))
+            if (!SendSPICommandByte(__Global.SPIWriteConfig))
             {
                 textBox1.AppendText("ERROR WriteConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1177,7 +1177,7 @@ namespace OPC3
             if (!(WritePacketBufferBytes((byte)((BinCount + 1) * 2))))
             {
                 textBox1.AppendText("ERROR WriteBinBoundaries " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1219,7 +1219,7 @@ namespace OPC3
             if (!(WritePacketBufferBytes(32)))
             {
                 textBox1.AppendText("ERROR WriteBinBounds_um " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1244,7 +1244,7 @@ namespace OPC3
             if (!(WritePacketBufferBytes(36)))
             {
                 textBox1.AppendText("ERROR WriteBinBounds_um " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1283,7 +1283,7 @@ namespace OPC3
             if (!(WritePacketBufferBytes(32)))
             {
                 textBox1.AppendText("ERROR WriteBinWeightings " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1310,7 +1310,7 @@ namespace OPC3
             if (!(WritePacketBufferBytes(32)))
             {
                 textBox1.AppendText("ERROR WriteBinWeightings " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1484,7 +1484,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR WriteOtherConfig " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1499,10 +1499,10 @@ namespace OPC3
             bool Result = false;
             int FinalIndex = 0;
 
-            if (!this.SendSPICommandByte(0x05))
+            if (!this.SendSPICommandByte(__Global.SPIWriteBinWeightingIndex))
             {
                 textBox1.AppendText("ERROR WriteBinWeightingIndex " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1538,7 +1538,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR WriteBinWeightingIndex " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1553,10 +1553,10 @@ namespace OPC3
             bool Result = false;
             string strTemp;
 
-            if (!SendSPICommandByte(0x11))
+            if (!SendSPICommandByte(__Global.SPIWriteSerialStr))
             {
                 textBox1.AppendText("ERROR WriteSerNo " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1586,7 +1586,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR WriteSerNo " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1602,9 +1602,9 @@ namespace OPC3
         private bool DoCheckStatus()
         {
             bool Result = false;
-            if (SendSPICommandByte(0xcf))
+            if (SendSPICommandByte(__Global.SPICheckStatus))
             {
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0xf3)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPISampling)
                 {
                     label_SlaveStatus.Text = "Status: Sampling";
                 }
@@ -1617,7 +1617,7 @@ namespace OPC3
             else
             {
                 textBox1.AppendText("ERROR CheckStatus " + PacketBufferGlobal[PacketBufferGlobal.Length - 1].ToString() + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -1938,7 +1938,7 @@ namespace OPC3
             textBox1.AppendText("Device interface = " + this.DeviceInterfaceType.ToString() + Environment.NewLine);
             DeviceType = TDevice.None;
             InfoString = "";
-            this.DoReadInfoStr(0x3f);
+            this.DoReadInfoStr(__Global.SPIReadInfoStr);
             // A device counts as present only when its info string contains "Firmware".
             if ((InfoString.Contains("Firmware")))
             {
@@ -1959,14 +1959,14 @@ namespace OPC3
                     FirmwareVer = 0;
                 }
                 SerialString = "";
-                this.DoReadInfoStr(0x10);
+                this.DoReadInfoStr(__Global.SPIReadSerialStr);
                 textBox1.AppendText("Device SerNo = " + SerialString + Environment.NewLine);
                 Connected = true;
             }
             else
             {
                 textBox1.AppendText("InfoStr not found" + Environment.NewLine);
-                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == 0x31)
+                if (PacketBufferGlobal[PacketBufferGlobal.Length - 1] == __Global.SPIBusy)
                 {
                     textBox1.AppendText("SPI busy." + Environment.NewLine);
                 }
@@ -2074,7 +2074,7 @@ namespace OPC3
                     DialogResult Result = MessageBox.Show("Are you sure you want to set the OPC into Bootloader mode?", "Set Bootloader", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
                     if (Result == DialogResult.Yes)
                     {
-                        DoReset(0x41);
+                        DoReset(__Global.SPIEnableBootloader);
                     }
                 }
                 if ((ModifierKeys == (Keys.Control | Keys.Shift)))
@@ -2082,7 +2082,7 @@ namespace OPC3
                     DialogResult Result = MessageBox.Show("Are you sure you want to reset the OPC?", "Reset", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2);
                     if (Result == DialogResult.Yes)
                     {
-                        DoReset(0x06);
+                        DoReset(__Global.SPIReset);
                     }
                 }
             }
@@ -2139,12 +2139,12 @@ namespace OPC3
             {
                 textBox1.Clear();
                 SerialString = "";
-                if (this.DoReadInfoStr(0x10))
+                if (this.DoReadInfoStr(__Global.SPIReadSerialStr))
                 {
                     textBox1.AppendText("SerNo: " + SerialString + Environment.NewLine);
                 }
                 InfoString = "";
-                if (this.DoReadInfoStr(0x3f))
+                if (this.DoReadInfoStr(__Global.SPIReadInfoStr))
                 {
                     textBox1.AppendText(InfoString + Environment.NewLine);
                 }
