@@ -1148,7 +1148,7 @@ namespace OPC3
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
                     //"Bin boundaries ADC op"
-                    if (textBox1.Lines[i].Contains("Bin boundaries ADC op"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingBB))
                     {
                         BinBoundsOK = true;
                         FinalIndex = i + 1; //used again for others below
@@ -1189,7 +1189,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Bin boundaries in microns"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingBB_um))
                     {
                         BinBoundsInMicronsOK = true;
                         FinalIndex = i + 1;
@@ -1256,7 +1256,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Bin weightings"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingBW))
                     {
                         WeightingsOK = true;
                         FinalIndex = i + 1;
@@ -1322,7 +1322,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Gain scaling coefficient"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingGSC))
                     {
                         GainScaleCoeffOK = true;
                         FinalIndex = i + 1;
@@ -1351,7 +1351,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("PM values (A, B, C) (um)"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingPMValues))
                     {
                         PMvaluesOK = true;
                         FinalIndex = i + 1;
@@ -1404,7 +1404,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("ToF to SFR factor"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingToFtoSFRfactor))
                     {
                         ToFtoSFRfactorOK = true;
                         FinalIndex = i + 1;
@@ -1426,7 +1426,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Particle validation period (us)"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingValidationPeriod))
                     {
                         PartValidationPeriodOK = true;
                         FinalIndex = i + 1;
@@ -1452,7 +1452,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Maximum TOF (us)"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingMaxTOF))
                     {
                         MaxTOFOK = true;
                         FinalIndex = i + 1;
@@ -1514,7 +1514,7 @@ namespace OPC3
             {
                 for (int i = 0; i <= (textBox1.Lines.Count() - 1); i++)
                 {
-                    if (textBox1.Lines[i].Contains("Preset bin weighting"))
+                    if (textBox1.Lines[i].Contains(__Global.HeadingPresetBinWeightingIndex))
                     {
                         PresetBinWeightingOK = true;
                         FinalIndex = i + 1;
@@ -2187,9 +2187,9 @@ namespace OPC3
                 writer.WriteLine("Software ver: OPC-R1 Lannonix " + Process.GetCurrentProcess().MainModule.FileVersionInfo.ProductVersion);
                 writer.WriteLine("Device SerNo" + Delimiter + SerialString);
                 writer.WriteLine("InfoString" + Delimiter + InfoString);
-                writer.WriteLine("Laser digital pot setting" + Delimiter + LaserDACValue.ToString());
+                writer.WriteLine(__Global.HeadingLaserDAC + Delimiter + LaserDACValue.ToString());
                 writer.WriteLine("Gain scaling coeff" + Delimiter + GainScaleCoeff.ToString());
-                writer.WriteLine("ToF to SFR factor" + Delimiter + ToFtoSFRfactor.ToString());
+                writer.WriteLine(__Global.HeadingToFtoSFRfactor + Delimiter + ToFtoSFRfactor.ToString());
                 string Datastring = "Bins";
                 for (byte i = 0; i <= (BinCount - 1); i++)
                 {
@@ -2814,42 +2814,42 @@ namespace OPC3
         {
             textBox1.AppendText("Config variables:" + Environment.NewLine);
             //
-            textBox1.AppendText("Particle validation period (us)" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingValidationPeriod + Environment.NewLine);
             // Values are shown in µs (counts / 48), the unit DoWriteConfig expects when these
             // lines are edited and written back.
             textBox1.AppendText(((float)(ValidationPeriod) / (float)(48)).ToString("F2") + Environment.NewLine);
             //
-            textBox1.AppendText("Maximum TOF (us)" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingMaxTOF + Environment.NewLine);
             textBox1.AppendText(((float)(MaxTOF) / (float)(48)).ToString("F2") + Environment.NewLine);
             //
-            textBox1.AppendText("Bin boundaries ADC op" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingBB + Environment.NewLine);
             for (byte i = 0; i <= BinCount; i++)
             {
                 textBox1.AppendText(BinBounds[i].ToString() + Environment.NewLine);
             }
             //
-            textBox1.AppendText("Bin boundaries in microns" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingBB_um + Environment.NewLine);
             for (byte i = 0; i <= BinCount; i++)
             {
                 textBox1.AppendText(BinBounds_um[i].ToString("F2") + Environment.NewLine);
             }
             //
-            textBox1.AppendText("Preset bin weighting" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingPresetBinWeightingIndex + Environment.NewLine);
             textBox1.AppendText(BinWeightingIndex.ToString() + Environment.NewLine);
             //
-            textBox1.AppendText("Bin weightings" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingBW + Environment.NewLine);
             for (byte i = 0; i <= (BinCount - 1); i++)
             {
                 textBox1.AppendText(BinWeightings[i].ToString("F2") + Environment.NewLine);
             }
             //
-            textBox1.AppendText("Gain scaling coefficient" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingGSC + Environment.NewLine);
             textBox1.AppendText(GainScaleCoeff.ToString() + Environment.NewLine);
             //
-            textBox1.AppendText("Sample flow rate (ml/s)" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingSFR + Environment.NewLine);
             textBox1.AppendText(SampleFlowRate.ToString() + Environment.NewLine);
             //
-            textBox1.AppendText("Laser digital pot setting" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingLaserDAC + Environment.NewLine);
             textBox1.AppendText(LaserDACValue.ToString() + Environment.NewLine);
             //
             textBox1.AppendText("Peripheral/laser power" + Environment.NewLine);
@@ -2858,10 +2858,10 @@ namespace OPC3
             textBox1.AppendText("Fan power" + Environment.NewLine);
             textBox1.AppendText(FanPowerON.ToString() + Environment.NewLine);
             //
-            textBox1.AppendText("ToF to SFR factor" + Environment.NewLine);
+            textBox1.AppendText(__Global.HeadingToFtoSFRfactor + Environment.NewLine);
             textBox1.AppendText(ToFtoSFRfactor.ToString() + Environment.NewLine);
             //
-            textBox1.AppendText(Environment.NewLine + "PM values (A, B, C) (um)" + Environment.NewLine);
+            textBox1.AppendText(Environment.NewLine + __Global.HeadingPMValues + Environment.NewLine);
             textBox1.AppendText(M_A.ToString() + Environment.NewLine);
             textBox1.AppendText(M_B.ToString() + Environment.NewLine);
             textBox1.AppendText(M_C.ToString() + Environment.NewLine);
