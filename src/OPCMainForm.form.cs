@@ -127,7 +127,7 @@ namespace OPC3
             byte RetryCount = 0;
             do
             {
-                SerBuf[0] = (byte)USBISSasSPI; //Master W/R
+                SerBuf[0] = USBISSasSPI; //Master W/R
                 SerBuf[1] = SPICommandByte; //Write Command Byte
                 this.iss_transmit(2);
                 // The adapter echoes one status byte per byte sent, so SerBuf[1] holds the slave's
@@ -163,7 +163,7 @@ namespace OPC3
             USB_ISS.Read(SerBuf, 0, this.USB_ISS.BytesToRead); //Clear out any unwanted data left in input buffer
             // SerBuf holds 64 bytes, so NumOfBytes may be at most 63; the largest read used, 60,
             // fits.
-            SerBuf[0] = (byte)USBISSasSPI; //Master W/R
+            SerBuf[0] = USBISSasSPI; //Master W/R
             //start of payload (just data values to write)
             for (byte i = 1; i <= NumOfBytes; i++)
             {
@@ -194,7 +194,7 @@ namespace OPC3
             bool Result = false;
 
             USB_ISS.Read(SerBuf, 0, this.USB_ISS.BytesToRead); //Clear out any unwanted data left in input buffer
-            SerBuf[0] = (byte)USBISSasSPI; //Master W/R
+            SerBuf[0] = USBISSasSPI; //Master W/R
             //start of payload (just data values to write)
             for (byte i = 1; i <= NumOfBytes; i++)
             {
@@ -437,7 +437,7 @@ namespace OPC3
                 {
                     for (byte i = 32; i <= HistData.Length - 1; i++)
                     {
-                        HistData[i] = (byte)(PacketBufferGlobal[i - 32]); //32..63
+                        HistData[i] = PacketBufferGlobal[i - 32]; //32..63
                     }
                     // The last two bytes are a little-endian MODBUS CRC of the first 62 bytes; on
                     // a mismatch the packet is dropped and the timer tick starts recovery.
@@ -751,8 +751,8 @@ namespace OPC3
             {
                 // Byte 1 of the reply is read but not used; any nonzero byte 0 counts as power on.
                 PowerON= Convert.ToBoolean(PacketBufferGlobal[0]);
-                FanDACValue = (byte)(PacketBufferGlobal[2]);
-                LaserDACValue = (byte)(PacketBufferGlobal[3]);
+                FanDACValue = PacketBufferGlobal[2];
+                LaserDACValue = PacketBufferGlobal[3];
                 Result = true;
             }
             else
@@ -1005,7 +1005,7 @@ namespace OPC3
                 {
                     // The volume of a sphere of diameter CDiB: a 1 µm centre gives 4π(0.5)³/3 ≈
                     // 0.5236 µm³.
-                    V1[i] = (4 * 3.141592653589793 * Math.Pow((CDiB[i] / 2), 3)) / 3;
+                    V1[i] = (4 * Math.PI * Math.Pow((CDiB[i] / 2), 3)) / 3;
                 }
             }
             else
@@ -1846,7 +1846,7 @@ namespace OPC3
         }
         private void chart1_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (new String(e.KeyChar, 1) == "l")
+            if (e.KeyChar == 'l')
             {
                 chart1.Series[0].IsValueShownAsLabel = !(chart1.Series[0].IsValueShownAsLabel);
                 chart1.Series[1].IsValueShownAsLabel = chart1.Series[0].IsValueShownAsLabel;
@@ -2510,7 +2510,7 @@ namespace OPC3
                         string strTemp = "";
                         for (byte i = 0; i <= 7; i++)
                         {
-                            strTemp += Char.ConvertFromUtf32((int)SerBuf[i]);
+                            strTemp += Char.ConvertFromUtf32(SerBuf[i]);
                         }
                         textBox1.AppendText("USBISS SerialNo = " + strTemp + Environment.NewLine);
                         //FREQ = 48000000 / (2 * (SPIx_CLKdiv + 1)); 3MHz=(1*48MHz)/(2*(7+1))
@@ -2728,12 +2728,10 @@ namespace OPC3
         }
         private string TimeSpanToStringDHHMMSS(TimeSpan ATimeSpan)
         {
-            string TimeSpanToStringDHHMMSS;
-            TimeSpanToStringDHHMMSS = ATimeSpan.Days.ToString() +
-                                      ", " + ATimeSpan.Hours.ToString("d2") +
-                                      ":" + ATimeSpan.Minutes.ToString("d2") +
-                                      ":" + ATimeSpan.Seconds.ToString("d2");
-            return TimeSpanToStringDHHMMSS;
+            return ATimeSpan.Days.ToString() +
+                   ", " + ATimeSpan.Hours.ToString("d2") +
+                   ":" + ATimeSpan.Minutes.ToString("d2") +
+                   ":" + ATimeSpan.Seconds.ToString("d2");
         }
         private void TextBoxTime()
         {
@@ -2768,7 +2766,7 @@ namespace OPC3
         {
             // Sends a single-byte SPI transfer to shift the framing by one byte after the device
             // and the adapter fall out of step.
-            SerBuf[0] = 0x61;
+            SerBuf[0] = USBISSasSPI;
             SerBuf[1] = 0x00;
             this.iss_transmit(2);
             this.iss_receive(1);
@@ -2817,10 +2815,10 @@ namespace OPC3
             textBox1.AppendText(__Global.HeadingValidationPeriod + Environment.NewLine);
             // Values are shown in µs (counts / 48), the unit DoWriteConfig expects when these
             // lines are edited and written back.
-            textBox1.AppendText(((float)(ValidationPeriod) / (float)(48)).ToString("F2") + Environment.NewLine);
+            textBox1.AppendText(((float)(ValidationPeriod) / 48).ToString("F2") + Environment.NewLine);
             //
             textBox1.AppendText(__Global.HeadingMaxTOF + Environment.NewLine);
-            textBox1.AppendText(((float)(MaxTOF) / (float)(48)).ToString("F2") + Environment.NewLine);
+            textBox1.AppendText(((float)(MaxTOF) / 48).ToString("F2") + Environment.NewLine);
             //
             textBox1.AppendText(__Global.HeadingBB + Environment.NewLine);
             for (byte i = 0; i <= BinCount; i++)
@@ -2897,8 +2895,7 @@ namespace OPC3
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-            System.Windows.Forms.Message message = m;
-            switch (message.Msg)
+            switch (m.Msg)
             {
                 // Any device change restarts the reconnect timer, unless it is already running.
                 case WM_DEVICECHANGE:
