@@ -28,10 +28,10 @@ namespace OPC3
     public class __Global
     {
         //SPI commands
-        public const Int32 SPIWriteConfig = 0x3A;
         /// <summary>
         /// Each constant is the command byte sent over SPI to select an instrument operation.
         /// </summary>
+        public const Int32 SPIWriteConfig = 0x3A;
         public const Int32 SPIReadConfig = 0x3C;
         public const Int32 SPIReadHist = 0x30;
         public const Int32 SPIReadPM = 0x32;
@@ -51,11 +51,11 @@ namespace OPC3
         public const Int32 SPIBusy = 0x31;
 
         //Text constants (headings)
-        public const string HeadingBB = "Bin boundaries ADC op";
         /// <summary>
         /// These headings are the labels for configuration values, so changing the text changes how
         /// a setting is named wherever the label is matched or shown.
         /// </summary>
+        public const string HeadingBB = "Bin boundaries ADC op";
         public const string HeadingBB_um = "Bin boundaries in microns";
         public const string HeadingBW = "Bin weightings";
         public const string HeadingGSC = "Gain scaling coefficient";
